@@ -29,7 +29,7 @@ namespace Kingdee.K3.BD.BarCode.Contracts
         public static T GetService<T>(Context ctx)
         {
             //直接用url做标识
-            return GetService<T>(ctx, ctx.ServerUrl);
+            return GetService<T>(ctx, ctx?.ServerUrl);
         }
 
         public static T GetLocalService<T>()
