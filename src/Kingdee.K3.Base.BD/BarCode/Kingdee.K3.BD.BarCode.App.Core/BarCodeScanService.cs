@@ -50,6 +50,10 @@ public class BarCodeScanService : IBarCodeScanService
             }
         }
         var result = BillStore.Save(ctx, targetBillName, "A", new[] { new DynamicObject { ["FBillTypeID"] = targetBillType, ["FEntity"] = rows } });
+        if (!result.IsSuccess)
+        {
+            return result;
+        }
         var bill = result.SuccessDataEnity[0];
         var scanInfos = validCodeAndSumRowMapping.Select(p => new Dictionary<string, string> { ["FBarCode"] = p.Key, ["FEntrySeq"] = (rowIndex[p.Value] + 1).ToString() }).ToList();
         saveScanInfo(ctx, scanInfos, bill["FID"].ToString(), targetBillName, targetBillType, (string)bill["FBillNo"], transferTypeOut);

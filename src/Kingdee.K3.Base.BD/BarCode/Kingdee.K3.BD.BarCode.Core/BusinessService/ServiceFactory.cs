@@ -7,6 +7,7 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using Kingdee.K3.BD.BarCode.Contracts;
 using System;
+using System.Runtime.CompilerServices;
 using Kingdee.BOS.Cache;
 
 namespace Kingdee.K3.BD.BarCode.Contracts
@@ -35,11 +36,11 @@ namespace Kingdee.K3.BD.BarCode.Contracts
         public static T GetLocalService<T>()
         {
             //缓存服务对象容器
-            if (_mapServer == null)
+            if (notRegistered)
             {
                 RegisterService();
             }
-            return (new ServicesContainer()).GetService<T>(typeof(T).AssemblyQualifiedName, "");
+            return _mapServer.GetService<T>(typeof(T).AssemblyQualifiedName, "");
         }
 
         /// <summary>
@@ -87,11 +88,12 @@ namespace Kingdee.K3.BD.BarCode.Contracts
         /// <summary>
         /// 注册服务
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void RegisterService()
         {
-            _mapServer = new ServicesContainer();
             if (notRegistered)
             {
+                _mapServer = new ServicesContainer();
                 //条码服务
                 _mapServer.Add(typeof(IBarCodeScanService).AssemblyQualifiedName, "Kingdee.K3.BD.BarCode.App.Core.BarCodeScanService,Kingdee.K3.BD.BarCode.App.Core");
                 _mapServer.Add(typeof(IBarCodeExplainService).AssemblyQualifiedName, "Kingdee.K3.BD.BarCode.App.Core.BarCodeExplainService,Kingdee.K3.BD.BarCode.App.Core");
