@@ -13,7 +13,7 @@ namespace Kingdee.K3.BD.BarCode.Contracts
     /// <summary>
     /// 条码公共服务接口
     /// </summary>
-    [ServiceContractAttribute]
+    [ServiceContract]
     public interface IBarCodeCommonService
     {
         /// <summary>
