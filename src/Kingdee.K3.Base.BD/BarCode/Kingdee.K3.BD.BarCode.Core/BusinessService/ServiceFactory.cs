@@ -19,7 +19,7 @@ namespace Kingdee.K3.BD.BarCode.Contracts
     {
         public static ServicesContainer _mapServer;
 
-        private static bool notRegistered = true;
+        private static volatile bool notRegistered = true;
 
         /// <summary>
         /// 获取服务
